@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using Android.App;
+using Android.Content;
+using Android.Database;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+using Android.Provider;
+using Android.Net;
+
+namespace sollelor.mobile.mbd.Droid.Helpers
+{
+	/// <summary>
+	/// Lists phone numbers. Each row offers dialling and texting.
+	/// </summary>
+	public class ContactPhoneAdapter : BaseAdapter<string>
+	{
+		private Activity context;
+		public List<string> items { get; set; }
+		public List<string> itemsOG { get; set; }
+
+		public ContactPhoneAdapter(Activity context, List<string> items)
+		{
+			this.context = context;
+			this.items = items;
+			this.itemsOG = items;
+		}
+
+		public override string this[int position]
+		{
+			get { return items[position]; }
+		}
+
+		public override int Count
+		{
+			get { return items.Count; }
+		}
+
+		public override long GetItemId(int position)
+		{
+			return position;
+		}
+
+		public string GetContact(int position)
+		{
+			return items.ElementAt(position);
+		}
+
+		/// <summary>
+		/// Rows are reused through convertView, but Click handlers are added on every bind. After
+		/// reuse, one tap runs the handlers for every number that row has shown.
+		/// </summary>
+		public override View GetView(int position, View convertView, ViewGroup parent)
+		{
+			View view = convertView;
+			if (view == null)
+			{
+				view = context.LayoutInflater.Inflate(Resource.Layout.listview_contact_item, null);
+			}
+
+			var phoneNumber = items[position];
+			view.FindViewById<TextView>(Resource.Id.txtContactListNumber).Text = phoneNumber;
+			var call = view.FindViewById<ImageButton>(Resource.Id.btnCall);
+			var sms = view.FindViewById<ImageButton>(Resource.Id.btnSms);
+
+			call.Click += delegate(object sender, System.EventArgs e)
+			{
+				// ActionDial opens the dialer with the number filled in. It does not place the
+				// call.
+				Android.Net.Uri number = Android.Net.Uri.Parse("tel:" + phoneNumber);
+				Intent callIntent = new Intent(Intent.ActionDial, number);
+				((Activity)context).StartActivity(callIntent);
+			};
+
+			sms.Click += delegate(object sender, System.EventArgs e)
+			{
+				Android.Net.Uri phoneNum = Android.Net.Uri.Parse("smsto:" + phoneNumber);
+				Intent intent = new Intent(Intent.ActionSendto, phoneNum);
+				// The message body starts empty.
+				intent.PutExtra("sms_body", "");
+				((Activity)context).StartActivity(intent);
+			};
+
+			return view;
+		}
+	}
+
+	/// <summary>
+	/// Lists e-mail addresses. Each row's button opens a mail composer addressed to that entry.
+	/// </summary>
+	public class ContactEmailAdapter : BaseAdapter<string>
+	{
+		private Activity context;
+		public List<string> items { get; set; }
+		public List<string> itemsOG { get; set; }
+
+		public ContactEmailAdapter(Activity context, List<string> items)
+		{
+			this.context = context;
+			this.items = items;
+			this.itemsOG = items;
+		}
+
+		public override string this[int position]
+		{
+			get { return items[position]; }
+		}
+
+		public override int Count
+		{
+			get { return items.Count; }
+		}
+
+		public override long GetItemId(int position)
+		{
+			return position;
+		}
+
+		public string GetContact(int position)
+		{
+			return items.ElementAt(position);
+		}
+
+		/// <summary>
+		/// Handlers stack up on reused rows in the same way as in ContactPhoneAdapter.
+		/// </summary>
+		public override View GetView(int position, View convertView, ViewGroup parent)
+		{
+			View view = convertView;
+			if (view == null)
+			{
+				view = context.LayoutInflater.Inflate(Resource.Layout.listview_contact_email_item, null);
+			}
+
+			var email = items[position];
+			view.FindViewById<TextView>(Resource.Id.txtContactListEmail).Text = email;
+			var call = view.FindViewById<ImageButton>(Resource.Id.btnEmail);
+
+			call.Click += delegate(object sender, System.EventArgs e)
+			{				
+				Intent emailIntent = new Intent(Intent.ActionSend);
+				emailIntent.PutExtra(Intent.ExtraEmail, new[] { email });
+				// The message/rfc822 type narrows the chooser to apps that can handle e-mail.
+				emailIntent.SetType("message/rfc822");
+				((Activity)context).StartActivity(emailIntent);
+			};
+
+			return view;
+		}
+	}
+}
