@@ -15,7 +15,7 @@ namespace sollelor.mobile.mbd
         public MBDWebClient()
         {
             client = new HttpClient();
-            client.BaseAddress = new Uri("http://service.example/");
+            client.BaseAddress = new Uri(Environment.GetEnvironmentVariable("MBD_SERVICE_URL") ?? "http://service.example/");
         }
 
         public async System.Threading.Tasks.Task<UserDTO> LoginAsync(UserDTO data)
