@@ -5,8 +5,6 @@ using Android.OS;
 using Android.Widget;
 using Android.Support.V7.Widget;
 using Android.Net;
-using sollelor.mobile.mbd.Shared;
-using Android.Util;
 using Android.Webkit;
 using Android.Content;
 using Android.Runtime;
@@ -72,14 +70,14 @@ namespace sollelor.mobile.mbd.Droid
         }
 
         /// <summary>
-        /// Unlike sign-up, the credentials here are sent untrimmed.
+        /// As on sign-up, the credentials are sent trimmed.
         /// </summary>
         private async void BtnLogin_Click(object sender, EventArgs e)
         {
             if (checkConnection())
             {
                 progressDialog = ProgressDialog.Show(this, "The Mobile Directory", "Authenticating please wait...");
-                UserDTO response = await _client.LoginAsync(new UserDTO { Username = txtUsername.Text, Password = txtPassword.Text });
+                UserDTO response = await _client.LoginAsync(new UserDTO { Username = txtUsername.Text.Trim(), Password = txtPassword.Text.Trim() });
                 // Stored before the payload is checked, so the payment flows below can read
                 // MainActivity.User.ID.
                 MainActivity.User = response;

@@ -8,9 +8,7 @@ using Android.Support.V4.Widget;
 using Android.Support.V7.Widget;
 using Android.Support.V7.App;
 using Android.Widget;
-using Android.Graphics;
 using Android.Views;
-using sollelor.mobile.mbd.Shared;
 
 namespace sollelor.mobile.mbd.Droid
 {

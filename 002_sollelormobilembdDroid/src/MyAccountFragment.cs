@@ -2,7 +2,6 @@ using Android.App;
 using Android.OS;
 using Android.Content;
 using Android.Widget;
-using Android.Graphics;
 using Android.Views;
 
 namespace sollelor.mobile.mbd.Droid

@@ -3,9 +3,7 @@ using Android.App;
 using Android.OS;
 using Android.Content;
 using Android.Widget;
-using Android.Graphics;
 using Android.Views;
-using sollelor.mobile.mbd.Shared;
 using sollelor.mobile.mbd.Droid.Helpers;
 using Android.Support.V7.Widget;
 

@@ -7,8 +7,6 @@ using Android.Views;
 using Android.Support.V7.Widget;
 using Android.Content;
 using Android.Support.Design.Widget;
-using Android.Graphics;
-using sollelor.mobile.mbd.Shared;
 
 namespace sollelor.mobile.mbd.Droid
 {

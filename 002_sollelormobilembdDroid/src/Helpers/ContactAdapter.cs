@@ -4,11 +4,9 @@ using System.Linq;
 
 using Android.App;
 using Android.Content;
-using Android.Database;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Android.Provider;
 using Android.Net;
 
 namespace sollelor.mobile.mbd.Droid.Helpers

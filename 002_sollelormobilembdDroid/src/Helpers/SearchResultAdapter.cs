@@ -11,7 +11,7 @@ using Android.Widget;
 namespace sollelor.mobile.mbd.Droid.Helpers
 {
 	/// <summary>
-	/// RecyclerView adapter over search results. Clicking a row replaces the frame_container
+	/// RecyclerView adapter over search results. Clicking a row replaces the content_frame
 	/// content with a contact page for that account.
 	/// </summary>
 	public class SearchResultAdapter : RecyclerView.Adapter
@@ -45,7 +45,7 @@ namespace sollelor.mobile.mbd.Droid.Helpers
 				// Account when its view is created.
 				ViewContactFragment.Account = peopleDataSet[itemPosition];
 				FragmentTransaction fragmentTransaction = context.FragmentManager.BeginTransaction();
-				fragmentTransaction.Replace(Resource.Id.frame_container, fragment);
+				fragmentTransaction.Replace(Resource.Id.content_frame, fragment);
 				fragmentTransaction.Commit();	
 			};
 			return new MyViewHolder (itemView);
