@@ -81,6 +81,7 @@ namespace sollelor.mobile.mbd.Droid
 			public const int nav_search = 0x7f050024;
 			public const int nav_about = 0x7f050025;
 			public const int nav_exit = 0x7f050026;
+			public const int nav_account = 0x7f050027;
 		}
 
 		public partial class String

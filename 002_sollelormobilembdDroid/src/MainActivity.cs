@@ -79,6 +79,13 @@ namespace sollelor.mobile.mbd.Droid
                     transaction1.Replace(Resource.Id.content_frame, with);
                     transaction1.Commit();
                     break;
+                case Resource.Id.nav_account:
+                    global::Android.App.Fragment account = MyAccountFragment.NewInstance(1);
+                    var transaction2 = FragmentManager.BeginTransaction();
+                    transaction2.AddToBackStack("MyAccountFragment");
+                    transaction2.Replace(Resource.Id.content_frame, account);
+                    transaction2.Commit();
+                    break;
                     case Resource.Id.nav_about:
                     Android.Net.Uri uri = Android.Net.Uri.Parse ("http://www.about.example");
                     Intent intent = new Intent (Intent.ActionView, uri);

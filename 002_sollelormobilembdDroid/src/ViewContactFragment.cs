@@ -69,9 +69,9 @@ namespace sollelor.mobile.mbd.Droid
 			{
 				foreach (string number in phoneNumbers)
 				{
-					// Entries empty right after splitting, such as from "a,,b", are dropped. A
-					// whitespace-only entry passes this check and is trimmed to an empty string.
-					if (!string.IsNullOrEmpty(number))
+					// Entries empty or whitespace-only after splitting, such as from "a,,b" or
+					// "a, ", are dropped.
+					if (!string.IsNullOrWhiteSpace(number))
 					{
 						numberList.Add(number.Trim());
 					}
@@ -82,7 +82,7 @@ namespace sollelor.mobile.mbd.Droid
 			{
 				foreach (string email in emails)
 				{
-					if (!string.IsNullOrEmpty(email))
+					if (!string.IsNullOrWhiteSpace(email))
 					{
 						emailList.Add(email.Trim());
 					}
@@ -102,6 +102,9 @@ namespace sollelor.mobile.mbd.Droid
 			};
 
 			txtContactAddress.Click += delegate(object sender, EventArgs e) {
+				Android.Net.Uri uri = Android.Net.Uri.Parse ("geo:0,0?q=" + txtContactAddress.Text);
+				Intent intent = new Intent (Intent.ActionView, uri);
+				StartActivity (intent);
 			};
 
 			return rootView;

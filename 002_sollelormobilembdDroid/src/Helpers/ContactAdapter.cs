@@ -48,8 +48,8 @@ namespace sollelor.mobile.mbd.Droid.Helpers
 		}
 
 		/// <summary>
-		/// Rows are reused through convertView, but Click handlers are added on every bind. After
-		/// reuse, one tap runs the handlers for every number that row has shown.
+		/// Rows are reused through convertView, so Click handlers are added only when a row is made,
+		/// and act on the number that the row shows when it is tapped.
 		/// </summary>
 		public override View GetView(int position, View convertView, ViewGroup parent)
 		{
@@ -57,30 +57,31 @@ namespace sollelor.mobile.mbd.Droid.Helpers
 			if (view == null)
 			{
 				view = context.LayoutInflater.Inflate(Resource.Layout.listview_contact_item, null);
+				var txtNumber = view.FindViewById<TextView>(Resource.Id.txtContactListNumber);
+				var call = view.FindViewById<ImageButton>(Resource.Id.btnCall);
+				var sms = view.FindViewById<ImageButton>(Resource.Id.btnSms);
+
+				call.Click += delegate(object sender, System.EventArgs e)
+				{
+					// ActionDial opens the dialer with the number filled in. It does not place the
+					// call.
+					Android.Net.Uri number = Android.Net.Uri.Parse("tel:" + txtNumber.Text);
+					Intent callIntent = new Intent(Intent.ActionDial, number);
+					((Activity)context).StartActivity(callIntent);
+				};
+
+				sms.Click += delegate(object sender, System.EventArgs e)
+				{
+					Android.Net.Uri phoneNum = Android.Net.Uri.Parse("smsto:" + txtNumber.Text);
+					Intent intent = new Intent(Intent.ActionSendto, phoneNum);
+					// The message body starts empty.
+					intent.PutExtra("sms_body", "");
+					((Activity)context).StartActivity(intent);
+				};
 			}
 
 			var phoneNumber = items[position];
 			view.FindViewById<TextView>(Resource.Id.txtContactListNumber).Text = phoneNumber;
-			var call = view.FindViewById<ImageButton>(Resource.Id.btnCall);
-			var sms = view.FindViewById<ImageButton>(Resource.Id.btnSms);
-
-			call.Click += delegate(object sender, System.EventArgs e)
-			{
-				// ActionDial opens the dialer with the number filled in. It does not place the
-				// call.
-				Android.Net.Uri number = Android.Net.Uri.Parse("tel:" + phoneNumber);
-				Intent callIntent = new Intent(Intent.ActionDial, number);
-				((Activity)context).StartActivity(callIntent);
-			};
-
-			sms.Click += delegate(object sender, System.EventArgs e)
-			{
-				Android.Net.Uri phoneNum = Android.Net.Uri.Parse("smsto:" + phoneNumber);
-				Intent intent = new Intent(Intent.ActionSendto, phoneNum);
-				// The message body starts empty.
-				intent.PutExtra("sms_body", "");
-				((Activity)context).StartActivity(intent);
-			};
 
 			return view;
 		}
@@ -123,7 +124,8 @@ namespace sollelor.mobile.mbd.Droid.Helpers
 		}
 
 		/// <summary>
-		/// Handlers stack up on reused rows in the same way as in ContactPhoneAdapter.
+		/// As in ContactPhoneAdapter, the handler is added only when a row is made, and acts on the
+		/// address that the row shows when it is tapped.
 		/// </summary>
 		public override View GetView(int position, View convertView, ViewGroup parent)
 		{
@@ -131,20 +133,21 @@ namespace sollelor.mobile.mbd.Droid.Helpers
 			if (view == null)
 			{
 				view = context.LayoutInflater.Inflate(Resource.Layout.listview_contact_email_item, null);
+				var txtEmail = view.FindViewById<TextView>(Resource.Id.txtContactListEmail);
+				var call = view.FindViewById<ImageButton>(Resource.Id.btnEmail);
+
+				call.Click += delegate(object sender, System.EventArgs e)
+				{				
+					Intent emailIntent = new Intent(Intent.ActionSend);
+					emailIntent.PutExtra(Intent.ExtraEmail, new[] { txtEmail.Text });
+					// The message/rfc822 type narrows the chooser to apps that can handle e-mail.
+					emailIntent.SetType("message/rfc822");
+					((Activity)context).StartActivity(emailIntent);
+				};
 			}
 
 			var email = items[position];
 			view.FindViewById<TextView>(Resource.Id.txtContactListEmail).Text = email;
-			var call = view.FindViewById<ImageButton>(Resource.Id.btnEmail);
-
-			call.Click += delegate(object sender, System.EventArgs e)
-			{				
-				Intent emailIntent = new Intent(Intent.ActionSend);
-				emailIntent.PutExtra(Intent.ExtraEmail, new[] { email });
-				// The message/rfc822 type narrows the chooser to apps that can handle e-mail.
-				emailIntent.SetType("message/rfc822");
-				((Activity)context).StartActivity(emailIntent);
-			};
 
 			return view;
 		}
