@@ -54,7 +54,7 @@ namespace Android.App
         {
             var words = command.Split(' ');
             var rest = command.Substring(words[0].Length).Trim();
-            if (Top == null && words[0] != "quit") throw new InvalidOperationException("the app is closed");
+            if (Top == null) throw new InvalidOperationException("the app is closed");
             switch (words[0])
             {
                 case "type":
