@@ -46,7 +46,8 @@ namespace tests
         {
             var phone = Phone(out _);
             phone.Do("tap btnSignUp");
-            foreach (var field in new[] { "txtRegUsername carol", "txtRegEmail carol@mail.example", "txtRegPhone 0771 111 222", "txtRegPassword pw", "txtRegConfirmPassword pw" })
+            // A '/' or '?' in a field must not change the request's path.
+            foreach (var field in new[] { "txtRegUsername carol", "txtRegEmail carol@mail.example", "txtRegPhone 0771 111 222", "txtRegPassword p/w?", "txtRegConfirmPassword p/w?" })
                 phone.Do("type " + field);
             var screen = phone.Do("tap btnReg");
             Assert.Contains("spnOptions Spinner [*Monthly (30days) ", screen);
@@ -83,6 +84,13 @@ namespace tests
             Users.SetCreditEnd(name, DateTime.UtcNow.AddDays(30));
             // Sign-up trims the name and password, so sign-in must too.
             Assert.StartsWith("== MainActivity: Directory Search", SignIn(phone, " " + name + " ", "pw "));
+            // A service address that answers 404 with a body that is no user.
+            var url = Environment.GetEnvironmentVariable("MBD_SERVICE_URL");
+            Environment.SetEnvironmentVariable("MBD_SERVICE_URL", url + "none/");
+            phone = new Driver(typeof(Login).Assembly);
+            phone.Start();
+            Environment.SetEnvironmentVariable("MBD_SERVICE_URL", url);
+            Assert.EndsWith("[dialog] The Mobile Directory: Error: Not Found [Ok]\n", SignIn(phone, name));
         }
 
         [Fact]

@@ -13,6 +13,15 @@ namespace tests
         /// <summary>The screen with each line's indent taken off.</summary>
         static string Do(Driver phone, string command) => string.Join("\n", phone.Do(command).Split('\n').Select(l => l.Trim()));
 
+        /// <summary>Runs a command with MBD_SERVICE_URL set to url, then sets it back.</summary>
+        static string DoAt(Driver phone, string url, string command)
+        {
+            var service = Environment.GetEnvironmentVariable("MBD_SERVICE_URL");
+            Environment.SetEnvironmentVariable("MBD_SERVICE_URL", url.Replace("{service}", service));
+            try { return Do(phone, command); }
+            finally { Environment.SetEnvironmentVariable("MBD_SERVICE_URL", service); }
+        }
+
         static Driver MainScreen()
         {
             var phone = AppTests.Phone(out _);
@@ -56,6 +65,11 @@ namespace tests
             phone.Do("type txtSearchResult ");
             Assert.EndsWith("myRecycler RecyclerView\nnavigation_view NavigationView menu: nav_search \"Search\" | nav_account \"My Account\" | nav_about \"About\" | nav_exit \"Exit\"\n",
                 Do(phone, "tap btnSearchResult"));
+            // The service unreachable, then answering 404: an alert, and the progress dialog closed.
+            phone.Do("type txtSearchResult harare");
+            Assert.EndsWith("[dialog] Directory Search: Connection refused (127.0.0.1:1) [Ok]\n", DoAt(phone, "http://127.0.0.1:1/", "tap btnSearchResult"));
+            phone.Do("tap Ok");
+            Assert.EndsWith("[dialog] Directory Search: Error: Not Found [Ok]\n", DoAt(phone, "{service}none/", "tap btnSearchResult"));
         }
 
         [Fact]

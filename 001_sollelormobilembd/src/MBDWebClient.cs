@@ -20,20 +20,20 @@ namespace sollelor.mobile.mbd
 
         public async System.Threading.Tasks.Task<UserDTO> LoginAsync(UserDTO data)
         {
-            var response = await client.GetAsync(client.BaseAddress + "api/Security/" + data.Username + "/" + data.Password);   
+            var response = await client.GetAsync(client.BaseAddress + "api/Security/" + Uri.EscapeDataString(data.Username) + "/" + Uri.EscapeDataString(data.Password));   
                if (response.IsSuccessStatusCode)
             {
 
                 return JsonConvert.DeserializeObject<UserDTO>(response.Content.ReadAsStringAsync().Result);
             }
-            var Wrong = JsonConvert.DeserializeObject<UserDTO>(response.Content.ReadAsStringAsync().Result);
+            var Wrong = new UserDTO();
             Wrong.Payload = "Error: " + response.ReasonPhrase;
             return Wrong;
         }
 
         public async Task<string> RegisterAsync(UserDTO data,string email, string phone)
         {
-            var response = await client.GetAsync(client.BaseAddress + "api/Security/"+data.Username+"/"+email+"/"+phone+"/"+data.Password);
+            var response = await client.GetAsync(client.BaseAddress + "api/Security/"+Uri.EscapeDataString(data.Username)+"/"+Uri.EscapeDataString(email)+"/"+Uri.EscapeDataString(phone)+"/"+Uri.EscapeDataString(data.Password));
 
             return JsonConvert.DeserializeObject<string>(response.Content.ReadAsStringAsync().Result);
         }
@@ -49,11 +49,11 @@ namespace sollelor.mobile.mbd
 		// Gets accounts for a specific type
         public async Task<List<AccountDTO>> GetAccounts(string type)
         {
-            var response = await client.GetAsync(client.BaseAddress + "api/Account/"+type+"/test");
+            var response = await client.GetAsync(client.BaseAddress + "api/Account/"+Uri.EscapeDataString(type)+"/test");
             if (response.IsSuccessStatusCode) {
                 return JsonConvert.DeserializeObject<List<AccountDTO>>(response.Content.ReadAsStringAsync().Result);
             }
-            return GetAccounts(type).Result;
+            throw new HttpRequestException("Error: " + response.ReasonPhrase);
         }
 		
 		/// <summary>
@@ -68,7 +68,7 @@ namespace sollelor.mobile.mbd
 				return JsonConvert.DeserializeObject<List<UsageOptionDTO>>(response.Content.ReadAsStringAsync().Result);
 			}
 			
-			return GetUsageOptions().Result; 
+			throw new HttpRequestException("Error: " + response.ReasonPhrase);
 		}
 		
     }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Net.Http;
 using System.Linq;
 using Android.App;
 using Android.OS;
@@ -102,7 +104,20 @@ namespace sollelor.mobile.mbd.Droid
                         var btnSubscribe = customView.FindViewById<Button>(Resource.Id.btnSubscribe);
                         // The payment dialog is filled only after the options arrive. Spinner
                         // positions map one-to-one onto opt.
-                        var opt = await _client.GetUsageOptions();
+                        List<UsageOptionDTO> opt;
+                        try
+                        {
+                            opt = await _client.GetUsageOptions();
+                        }
+                        catch (HttpRequestException ex)
+                        {
+                            AlertDialog.Builder error = new AlertDialog.Builder(this);
+                            error.SetTitle("The Mobile Directory");
+                            error.SetMessage(ex.Message);
+                            error.SetPositiveButton("Ok", (senderAlert, args) => { return; });
+                            error.Create().Show();
+                            return;
+                        }
                         var list = opt.Select(ex => ex.Title + " (" + ex.DurationInDays + "days) " + ex.Amount.ToString("C")).ToList();
                         ArrayAdapter <string> adapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleSpinnerItem, list);
                         sp.Adapter = adapter;
@@ -138,7 +153,7 @@ namespace sollelor.mobile.mbd.Droid
                     alert.SetTitle("The Mobile Directory");
                     alert.SetMessage(response.Payload);
                     // Async lambda: the usage options are fetched only after the user chooses to
-                    // buy. Errors from this fetch are not observed.
+                    // buy. A failed fetch is shown in an alert.
                     alert.SetPositiveButton("BUY MORE CREDIT",async (senderAlert, args) => {
 
                         AlertDialog.Builder builder = new AlertDialog.Builder(this);
@@ -147,7 +162,20 @@ namespace sollelor.mobile.mbd.Droid
                         AlertDialog alert2 = builder.Create();
                         var sp = customView.FindViewById<Spinner>(Resource.Id.spnOptions);
                         var btnSubscribe = customView.FindViewById<Button>(Resource.Id.btnSubscribe);
-                        var opt = await _client.GetUsageOptions();
+                        List<UsageOptionDTO> opt;
+                        try
+                        {
+                            opt = await _client.GetUsageOptions();
+                        }
+                        catch (HttpRequestException ex)
+                        {
+                            AlertDialog.Builder error = new AlertDialog.Builder(this);
+                            error.SetTitle("The Mobile Directory");
+                            error.SetMessage(ex.Message);
+                            error.SetPositiveButton("Ok", (o, s) => { return; });
+                            error.Create().Show();
+                            return;
+                        }
                         var list = opt.Select(ex => ex.Title + " (" + ex.DurationInDays + "days) " + ex.Amount.ToString("C")).ToList();
                         ArrayAdapter<string> adapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleSpinnerItem, list);
                         sp.Adapter = adapter;

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Net.Http;
 using Android.App;
 using Android.Widget;
 using Android.OS;
@@ -69,8 +71,8 @@ namespace sollelor.mobile.mbd.Droid
         }
 
         /// <summary>
-        /// This is async void, so an exception from the client calls is not returned to any caller.
-        /// The progress dialog stays up if one is thrown.
+        /// This is async void, so an exception from the sign-up or sign-in call is not returned to
+        /// any caller. The progress dialog stays up if one is thrown.
         /// </summary>
         private async void BtnLogin_Click(object sender, EventArgs e)
         {
@@ -103,7 +105,20 @@ namespace sollelor.mobile.mbd.Droid
                         AlertDialog alert = builder.Create();
                         var sp = customView.FindViewById<Spinner>(Resource.Id.spnOptions);
                         var btnSubscribe = customView.FindViewById<Button>(Resource.Id.btnSubscribe);
-                        var opt = await _client.GetUsageOptions();
+                        List<UsageOptionDTO> opt;
+                        try
+                        {
+                            opt = await _client.GetUsageOptions();
+                        }
+                        catch (HttpRequestException ex)
+                        {
+                            AlertDialog.Builder error = new AlertDialog.Builder(this);
+                            error.SetTitle("The Mobile Directory");
+                            error.SetMessage(ex.Message);
+                            error.SetPositiveButton("Ok", (senderAlert, args) => { return; });
+                            error.Create().Show();
+                            return;
+                        }
                         // Spinner rows are built in the same order as opt, so SelectedItemPosition
                         // indexes opt directly. Example: a 30-day option costing 9.99 shows as
                         // "Title (30days) " plus 9.99 in the device currency format.

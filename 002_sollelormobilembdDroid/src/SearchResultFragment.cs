@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net.Http;
 using Android.App;
 using Android.OS;
 using Android.Widget;
@@ -62,15 +63,29 @@ namespace sollelor.mobile.mbd.Droid
         }
 
         /// <summary>
-        /// async void: failures are not reported to callers and would leave the progress dialog
-        /// showing.
+        /// async void: a failed request is not reported to callers, so it is caught here, the
+        /// progress dialog is closed and the user is told.
         /// </summary>
         public async void GetSearchResults()
         {
             MBDWebClient _client = new MBDWebClient();
             ProgressDialog progressDialog;
             progressDialog = ProgressDialog.Show(Activity, "Directory Search", "Searching...");
-            List<AccountDTO> response = await _client.GetAccounts(MainActivity.searchString.Trim());
+            List<AccountDTO> response;
+            try
+            {
+                response = await _client.GetAccounts(MainActivity.searchString.Trim());
+            }
+            catch (HttpRequestException ex)
+            {
+                progressDialog.Dismiss();
+                AlertDialog.Builder alert = new AlertDialog.Builder(Activity);
+                alert.SetTitle("Directory Search");
+                alert.SetMessage(ex.Message);
+                alert.SetPositiveButton("Ok", (senderAlert, args) => { return; });
+                alert.Create().Show();
+                return;
+            }
             progressDialog.Dismiss();
             // Each search creates a new adapter rather than updating the old list.
             mAdapter = new Helpers.SearchResultAdapter(response, MainActivity.instance);

@@ -95,7 +95,7 @@ namespace sollelor.mobile.mbd.Droid
 			Picasso.With (Activity).Load(Account.ImageUrl).Into (imgContactImage);
 			txtContactWebsite.Click += delegate(object sender, EventArgs e) {
 				if(!string.IsNullOrEmpty(txtContactWebsite.Text)){
-					Android.Net.Uri uri = Android.Net.Uri.Parse (txtContactWebsite.Text.Contains("http") ? txtContactWebsite.Text : "http://" + txtContactWebsite.Text);
+					Android.Net.Uri uri = Android.Net.Uri.Parse (txtContactWebsite.Text.Contains("://") ? txtContactWebsite.Text : "http://" + txtContactWebsite.Text);
 					Intent intent = new Intent (Intent.ActionView, uri);
 					StartActivity (intent);
 				}

@@ -21,7 +21,8 @@ namespace Android.Views
 
         internal void PerformClick() => Click?.Invoke(this, EventArgs.Empty);
 
-        public void SetBackgroundResource(int resid) => Background = "@" + Res.Name(resid);
+        /// <summary>0 removes the background, as on Android.</summary>
+        public void SetBackgroundResource(int resid) => Background = resid == 0 ? null : "@" + Res.Name(resid);
 
         public View FindViewById(int id) => Tree().FirstOrDefault(v => v.Id == id);
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);

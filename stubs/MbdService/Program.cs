@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Http.Features;
 using Newtonsoft.Json;
 using sollelor.mobile.mbd;
 
@@ -61,8 +62,9 @@ namespace MbdService
             // Routes are matched by hand: an empty field leaves an empty path segment, which must still be answered.
             app.Run(context =>
             {
-                var path = context.Request.Path.Value;
-                var p = path.StartsWith("/api/") ? path.Substring(5).Split('/') : new[] { "" };
+                // The raw path, so that an escaped '/' inside a field stays inside it.
+                var path = context.Features.Get<IHttpRequestFeature>().RawTarget;
+                var p = path.StartsWith("/api/") ? path.Substring(5).Split('/').Select(Uri.UnescapeDataString).ToArray() : new[] { "" };
                 (int Status, object Answer) r = (p[0], p.Length) switch
                 {
                     ("Security", 5) => (200, Users.Register(p[1], p[2], p[3], p[4])),

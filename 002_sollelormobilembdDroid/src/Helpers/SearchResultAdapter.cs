@@ -68,6 +68,11 @@ namespace sollelor.mobile.mbd.Droid.Helpers
 			{
 				myHolder.sortLayout.SetBackgroundResource(Resource.Color.telsaria_green);
 			}
+			else
+			{
+				// A recycled holder may still carry the highlight of the row it showed before.
+				myHolder.sortLayout.SetBackgroundResource(0);
+			}
 
 			Picasso.With (context).Load (currentSpeaker.ImageUrl).Resize (64, 64).CenterCrop ().Into (imageView);
 		}
