@@ -96,6 +96,8 @@ namespace tests
             phone.Do("online");
             var sent = Regex.Matches(Do(phone, "tap btnCall 1"), ">> sent.*");
             Assert.Equal(">> sent to another app: android.intent.action.DIAL tel:0772 345 678", Assert.Single(sent).Value);
+            sent = Regex.Matches(Do(phone, "tap btnEmail 0"), ">> sent.*");
+            Assert.Equal(">> sent to another app: android.intent.action.SEND type=message/rfc822 android.intent.extra.EMAIL=desk@bulawayodental.example", Assert.Single(sent).Value);
         }
 
         [Fact]
