@@ -13,14 +13,11 @@ using Android.Views;
 namespace sollelor.mobile.mbd.Droid
 {
 	/// <summary>
-	/// MainActivity.cs is where main Activity controls 
+	/// Main screen after sign-in. It holds shared state that the fragments read.
 	/// </summary>
 	[Activity(Label = "The Mobile Directory", Icon="@drawable/launcher", ScreenOrientation = ScreenOrientation.Portrait)]
 	public class MainActivity : Activity
 	{
-		/// <summary>
-		/// Main screen after sign-in. It holds shared state that the fragments read.
-		/// </summary>
 		DrawerLayout drawerLayout;
 		NavigationView navigationView;
         Android.Support.V7.Widget.Toolbar toolbar;
@@ -72,11 +69,11 @@ namespace sollelor.mobile.mbd.Droid
             switch(menuId)
             {
                 case Resource.Id.nav_search:
-                    global::Android.App.Fragment with = SearchFragment.NewInstance(1);
+                    global::Android.App.Fragment search = SearchFragment.NewInstance(1);
                     var transaction1 = FragmentManager.BeginTransaction();
                     // Added to the back stack so Back returns to whatever was showing before.
                     transaction1.AddToBackStack("SearchFragment");
-                    transaction1.Replace(Resource.Id.content_frame, with);
+                    transaction1.Replace(Resource.Id.content_frame, search);
                     transaction1.Commit();
                     break;
                 case Resource.Id.nav_account:

@@ -45,12 +45,12 @@ namespace sollelor.mobile.mbd.Droid
                 // Query is passed through the static MainActivity.searchString rather than the
                 // fragment arguments.
                 MainActivity.searchString = txtSearch.Text.Trim();
-                global::Android.App.Fragment with = SearchResultFragment.NewInstance(1);
-                var transaction1 = FragmentManager.BeginTransaction();
+                global::Android.App.Fragment results = SearchResultFragment.NewInstance(1);
+                var transaction = FragmentManager.BeginTransaction();
                 // Back from the results screen returns to this search form.
-                transaction1.AddToBackStack("SearchResultFragment");
-                transaction1.Replace(Resource.Id.content_frame, with);
-                transaction1.Commit();
+                transaction.AddToBackStack("SearchResultFragment");
+                transaction.Replace(Resource.Id.content_frame, results);
+                transaction.Commit();
             };
           
             return rootView;
