@@ -57,8 +57,7 @@ namespace sollelor.mobile.mbd.Droid
         /// </summary>
         private bool checkConnection()
         {
-            NetworkInfo activeConnection = null;
-            activeConnection = connectivityManager.ActiveNetworkInfo;
+            NetworkInfo activeConnection = connectivityManager.ActiveNetworkInfo;
             bool isOnline = (activeConnection != null) && activeConnection.IsConnected;
             if (!isOnline)
             {

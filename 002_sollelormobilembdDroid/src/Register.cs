@@ -23,7 +23,7 @@ namespace sollelor.mobile.mbd.Droid
     public class Register : Activity
     {
         EditText txtUsername, txtPassword, txtEmail, txtPhone, txtConfirmPassword;
-        Button btnLogin;
+        Button btnRegister;
         ProgressDialog progressDialog;
         MBDWebClient _client;
         ConnectivityManager connectivityManager;
@@ -42,8 +42,8 @@ namespace sollelor.mobile.mbd.Droid
             txtPassword = FindViewById<EditText>(Resource.Id.txtRegPassword);
             txtPhone = FindViewById<EditText>(Resource.Id.txtRegPhone);
 
-            btnLogin = FindViewById<Button>(Resource.Id.btnReg);
-            btnLogin.Click += BtnLogin_Click;
+            btnRegister = FindViewById<Button>(Resource.Id.btnReg);
+            btnRegister.Click += BtnRegister_Click;
 
             checkConnection();
         }
@@ -54,8 +54,7 @@ namespace sollelor.mobile.mbd.Droid
         /// </summary>
         private bool checkConnection()
         {
-            NetworkInfo activeConnection = null;
-            activeConnection = connectivityManager.ActiveNetworkInfo;
+            NetworkInfo activeConnection = connectivityManager.ActiveNetworkInfo;
             // ActiveNetworkInfo is null when no network is active, so the null test must come
             // before IsConnected.
             bool isOnline = (activeConnection != null) && activeConnection.IsConnected;
@@ -74,7 +73,7 @@ namespace sollelor.mobile.mbd.Droid
         /// This is async void, so an exception from the sign-up or sign-in call is not returned to
         /// any caller. The progress dialog stays up if one is thrown.
         /// </summary>
-        private async void BtnLogin_Click(object sender, EventArgs e)
+        private async void BtnRegister_Click(object sender, EventArgs e)
         {
             if (checkConnection())
             {
