@@ -68,13 +68,12 @@ namespace sollelor.mobile.mbd.Droid
         /// </summary>
         public async void GetSearchResults()
         {
-            MBDWebClient _client = new MBDWebClient();
-            ProgressDialog progressDialog;
-            progressDialog = ProgressDialog.Show(Activity, "Directory Search", "Searching...");
+            MBDWebClient client = new MBDWebClient();
+            ProgressDialog progressDialog = ProgressDialog.Show(Activity, "Directory Search", "Searching...");
             List<AccountDTO> response;
             try
             {
-                response = await _client.GetAccounts(MainActivity.searchString.Trim());
+                response = await client.GetAccounts(MainActivity.searchString.Trim());
             }
             catch (HttpRequestException ex)
             {

@@ -18,13 +18,13 @@ namespace sollelor.mobile.mbd.Droid.Helpers
 	{
 		private Activity context;
 		public List<string> items { get; set; }
-		public List<string> itemsOG { get; set; }
+		public List<string> originalItems { get; set; }
 
 		public ContactPhoneAdapter(Activity context, List<string> items)
 		{
 			this.context = context;
 			this.items = items;
-			this.itemsOG = items;
+			this.originalItems = items;
 		}
 
 		public override string this[int position]
@@ -67,7 +67,7 @@ namespace sollelor.mobile.mbd.Droid.Helpers
 					// call.
 					Android.Net.Uri number = Android.Net.Uri.Parse("tel:" + txtNumber.Text);
 					Intent callIntent = new Intent(Intent.ActionDial, number);
-					((Activity)context).StartActivity(callIntent);
+					context.StartActivity(callIntent);
 				};
 
 				sms.Click += delegate(object sender, System.EventArgs e)
@@ -76,7 +76,7 @@ namespace sollelor.mobile.mbd.Droid.Helpers
 					Intent intent = new Intent(Intent.ActionSendto, phoneNum);
 					// The message body starts empty.
 					intent.PutExtra("sms_body", "");
-					((Activity)context).StartActivity(intent);
+					context.StartActivity(intent);
 				};
 			}
 
@@ -94,13 +94,13 @@ namespace sollelor.mobile.mbd.Droid.Helpers
 	{
 		private Activity context;
 		public List<string> items { get; set; }
-		public List<string> itemsOG { get; set; }
+		public List<string> originalItems { get; set; }
 
 		public ContactEmailAdapter(Activity context, List<string> items)
 		{
 			this.context = context;
 			this.items = items;
-			this.itemsOG = items;
+			this.originalItems = items;
 		}
 
 		public override string this[int position]
@@ -134,15 +134,15 @@ namespace sollelor.mobile.mbd.Droid.Helpers
 			{
 				view = context.LayoutInflater.Inflate(Resource.Layout.listview_contact_email_item, null);
 				var txtEmail = view.FindViewById<TextView>(Resource.Id.txtContactListEmail);
-				var call = view.FindViewById<ImageButton>(Resource.Id.btnEmail);
+				var mail = view.FindViewById<ImageButton>(Resource.Id.btnEmail);
 
-				call.Click += delegate(object sender, System.EventArgs e)
+				mail.Click += delegate(object sender, System.EventArgs e)
 				{				
 					Intent emailIntent = new Intent(Intent.ActionSend);
 					emailIntent.PutExtra(Intent.ExtraEmail, new[] { txtEmail.Text });
 					// The message/rfc822 type narrows the chooser to apps that can handle e-mail.
 					emailIntent.SetType("message/rfc822");
-					((Activity)context).StartActivity(emailIntent);
+					context.StartActivity(emailIntent);
 				};
 			}
 

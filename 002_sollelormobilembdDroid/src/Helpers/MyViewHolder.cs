@@ -5,13 +5,12 @@ using Android.Widget;
 namespace sollelor.mobile.mbd.Droid.Helpers
 {
 	/// <summary>
-	/// Caches the child views of search_result_item. textViewEmail is bound to the address view,
-	/// and txtScore is never assigned here.
+	/// Caches the child views of search_result_item. txtScore is never assigned here.
 	/// </summary>
 	public class MyViewHolder : RecyclerView.ViewHolder
 	{
 		public TextView textViewName;
-		public TextView textViewEmail;
+		public TextView textViewAddress;
 		public TextView txtScore;
 		public ImageView imageViewIcon;
 		public LinearLayout sortLayout;
@@ -19,7 +18,7 @@ namespace sollelor.mobile.mbd.Droid.Helpers
 		public MyViewHolder(View itemView) : base(itemView)
 		{
 			textViewName = (TextView)itemView.FindViewById(Resource.Id.txtFullName);
-			textViewEmail = (TextView)itemView.FindViewById(Resource.Id.txtAddress);
+			textViewAddress = (TextView)itemView.FindViewById(Resource.Id.txtAddress);
 			imageViewIcon = (ImageView)itemView.FindViewById(Resource.Id.imageSearchResult);
 			sortLayout = (LinearLayout)itemView.FindViewById (Resource.Id.sortLayout);
 		}

@@ -54,17 +54,17 @@ namespace sollelor.mobile.mbd.Droid.Helpers
 		public override void OnBindViewHolder (RecyclerView.ViewHolder holder, int position)
 		{
 			var myHolder = holder as MyViewHolder;
-			var currentSpeaker = peopleDataSet [position];
+			var currentAccount = peopleDataSet [position];
 
 			TextView name = myHolder.textViewName;
-			TextView email = myHolder.textViewEmail;
+			TextView address = myHolder.textViewAddress;
 			ImageView imageView = myHolder.imageViewIcon;
 
-			name.Text = currentSpeaker.DisplayName;
-			email.Text = currentSpeaker.Address + ", " + currentSpeaker.City;
+			name.Text = currentAccount.DisplayName;
+			address.Text = currentAccount.Address + ", " + currentAccount.City;
 
 			//highlight top-sorted premium accounts
-			if (currentSpeaker.SortOrder == 1 && currentSpeaker.UserType.Contains("Premium"))
+			if (currentAccount.SortOrder == 1 && currentAccount.UserType.Contains("Premium"))
 			{
 				myHolder.sortLayout.SetBackgroundResource(Resource.Color.telsaria_green);
 			}
@@ -74,7 +74,7 @@ namespace sollelor.mobile.mbd.Droid.Helpers
 				myHolder.sortLayout.SetBackgroundResource(0);
 			}
 
-			Picasso.With (context).Load (currentSpeaker.ImageUrl).Resize (64, 64).CenterCrop ().Into (imageView);
+			Picasso.With (context).Load (currentAccount.ImageUrl).Resize (64, 64).CenterCrop ().Into (imageView);
 		}
 
 		public override int ItemCount {
